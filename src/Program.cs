@@ -1,0 +1,21 @@
+using System;
+using System.Windows.Forms;
+
+namespace KckZuzel
+{
+    static class Program
+    {
+        /// <summary>
+        /// The main entry point for the application.
+        /// </summary>
+        [STAThread]
+        static void Main()
+        {
+            // The standard Windows Forms startup. Both settings must be applied before the first
+            // window is created.
+            Application.EnableVisualStyles();
+            Application.SetCompatibleTextRenderingDefault(false);
+            Application.Run(new Form1());
+        }
+    }
+}
