@@ -126,8 +126,8 @@ namespace KckZuzel
                         try
                         {
                             // A colour line with fewer than three values, or with a value outside
-                            // 0..255, throws an exception other than FormatException. The outer
-                            // handler catches it and ends the connection.
+                            // 0..255, is warned about like an unparsable number, and the
+                            // connection stays.
                             var data = line.Split(' ');
                             var r = int.Parse(data[1], CultureInfo.InvariantCulture);
                             var g = int.Parse(data[2], CultureInfo.InvariantCulture);
@@ -138,7 +138,7 @@ namespace KckZuzel
                             cd.Control.Invoke(new Action(() => cd.Control.BikeUpdated()));
                             l.Info("Color {0} from {1}", cd.Control.Bike.Color, cd.Name);
                         }
-                        catch (FormatException)
+                        catch (Exception e) when (e is FormatException || e is IndexOutOfRangeException || e is ArgumentException)
                         {
                             l.Warn("Cannot parse color data {0} from {1}", line, cd.Name);
                         }
