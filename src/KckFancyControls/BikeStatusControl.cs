@@ -21,15 +21,15 @@ namespace KckFancyControls
 
         public void BikeUpdated()
         {
+            // A new colour shows on the track too, so the form is redrawn then.
+            var form = FindForm();
+            if (form != null && BackColor != Bike.Color)
+                form.Invalidate(true);
+
             BackColor = Bike.Color;
             ForeColor = Bike.Color.GetBrightness() < 0.5 ? Color.White : Color.Black;
             Text = String.Format(CultureInfo.InvariantCulture, "Turn {0:0.00}\nSpeed {1:0.000}",
                 Bike.TurnRate, Bike.Speed);
-
-            // The track shows the bike's colour too, so it is redrawn as well.
-            var form = FindForm();
-            if (form != null)
-                form.Invalidate(true);
         }
     }
 }
