@@ -56,7 +56,7 @@ namespace KckZuzel
                 while (true)
                 {
                     var client = m_listener.AcceptTcpClient();
-                    l.Info("Client connected from {0}", client);
+                    l.Info("Client connected from {0}", client.Client.RemoteEndPoint);
 
                     var cd = new ClientData
                         {
@@ -69,7 +69,7 @@ namespace KckZuzel
                     var thread = new Thread(o => ClientHandler(cd))
                         {
                             IsBackground = true,
-                            Name = String.Format("Client {0} handler", client)
+                            Name = String.Format("Client {0} handler", cd.Name)
                         };
                     thread.Start();
                 }
@@ -83,8 +83,8 @@ namespace KckZuzel
         /// <summary>
         /// Handles one line-based client. "A &lt;number&gt;" sets the turn rate, and "C &lt;r&gt;
         /// &lt;g&gt; &lt;b&gt;" sets the colour. The prefix check ignores case. The bike is
-        /// registered before reading starts, and the finally block removes it on every exit path,
-        /// including a normal disconnect or an unexpected exception.
+        /// registered before reading starts, and the finally block closes the connection and removes
+        /// the bike on every exit path, including a normal disconnect or an unexpected exception.
         /// </summary>
         private void ClientHandler(ClientData cd)
         {
@@ -159,6 +159,8 @@ namespace KckZuzel
             }
             finally
             {
+                cd.Reader.Dispose();
+                cd.Client.Close();
                 HandleBikeRemoved(cd.Control);
             }
         }
