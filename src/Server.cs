@@ -31,7 +31,7 @@ namespace KckZuzel
         public event Action<BikeStatusControl> OnBikeRegistered;
         public event Action<BikeStatusControl> OnBikeRemoved;
 
-        private Logger l = LogManager.GetLogger("Server");
+        private Logger logger = LogManager.GetLogger("Server");
 
         public Func<Bike> BikeGenerator;
 
@@ -41,7 +41,7 @@ namespace KckZuzel
         {
             m_listener = new TcpListener(IPAddress.Any, port);
             BikeGenerator = bikeGenerator;
-            l.Info("Started server on port {0}", port);
+            logger.Info("Started server on port {0}", port);
         }
 
         /// <summary>
@@ -56,7 +56,7 @@ namespace KckZuzel
                 while (true)
                 {
                     var client = m_listener.AcceptTcpClient();
-                    l.Info("Client connected from {0}", client.Client.RemoteEndPoint);
+                    logger.Info("Client connected from {0}", client.Client.RemoteEndPoint);
 
                     var cd = new ClientData
                         {
@@ -76,7 +76,7 @@ namespace KckZuzel
             }
             catch (SocketException e)
             {
-                l.Warn("Listener failed: {0}", e);
+                logger.Warn("Listener failed: {0}", e);
             }
         }
 
@@ -97,11 +97,11 @@ namespace KckZuzel
                     // ReadLine returns null when the remote side closes the stream.
                     if (line == null)
                     {
-                        l.Info("{0} disconnected", cd.Name);
+                        logger.Info("{0} disconnected", cd.Name);
                         break;
                     }
 
-                    l.Info("Command {0} from {1}", line, cd.Name);
+                    logger.Info("Command {0} from {1}", line, cd.Name);
                     if (line.StartsWith("A ", StringComparison.InvariantCultureIgnoreCase))
                     {
                         try
@@ -114,11 +114,11 @@ namespace KckZuzel
                             // The bike is changed on this thread, but the status control can only
                             // be refreshed on the UI thread that owns it.
                             cd.Control.Invoke(new Action(() => cd.Control.BikeUpdated()));
-                            l.Info("Angle {0} from {1}", angle, cd.Name);
+                            logger.Info("Angle {0} from {1}", angle, cd.Name);
                         }
                         catch (FormatException)
                         {
-                            l.Warn("Cannot parse data {0} from {1}", line, cd.Name);
+                            logger.Warn("Cannot parse data {0} from {1}", line, cd.Name);
                         }
                     }
                     else if (line.StartsWith("C ", StringComparison.InvariantCultureIgnoreCase))
@@ -136,26 +136,26 @@ namespace KckZuzel
                             cd.Control.Bike.Color = Color.FromArgb(r, g, b);
 
                             cd.Control.Invoke(new Action(() => cd.Control.BikeUpdated()));
-                            l.Info("Color {0} from {1}", cd.Control.Bike.Color, cd.Name);
+                            logger.Info("Color {0} from {1}", cd.Control.Bike.Color, cd.Name);
                         }
                         catch (Exception e) when (e is FormatException || e is IndexOutOfRangeException || e is ArgumentException)
                         {
-                            l.Warn("Cannot parse color data {0} from {1}", line, cd.Name);
+                            logger.Warn("Cannot parse color data {0} from {1}", line, cd.Name);
                         }
                     }
                     else
                     {
-                        l.Info("Unknown command {0} from {1}", line, cd.Name);
+                        logger.Info("Unknown command {0} from {1}", line, cd.Name);
                     }
                 }
             }
             catch (SocketException e)
             {
-                l.Warn("Client {1} disconnected: {0}", e.Message, cd.Name);
+                logger.Warn("Client {1} disconnected: {0}", e.Message, cd.Name);
             }
             catch (Exception e)
             {
-                l.Warn("Client {1} handler failed: {0}", e, cd.Name);
+                logger.Warn("Client {1} handler failed: {0}", e, cd.Name);
             }
             finally
             {
